@@ -73,9 +73,9 @@ namespace MIRIVO.Cross.Logging
             }
             catch(Exception e)
             {
-                // Folder creation errors go through Log, which calls back here; the retry limit
-                // bounds this recursion.
-                Log(string.Format("CheckIfLogFolderExists() Error: {0}", e));
+                // Folder creation errors go to the console, not through Log, which would call back
+                // here before any of its tries is counted.
+                Console.WriteLine(string.Format("CheckIfLogFolderExists() Error: {0}", e));
             }
         }
     }

@@ -39,6 +39,16 @@ namespace MIRIVO.Cross.Logging.Tests
             Assert.Matches("(^|\n)" + line, file);
         }
 
+        [Fact]
+        public void LogReturnsWhenItsFolderCannotBeCreated()
+        {
+            InTemporaryWorkingDirectory(() =>
+            {
+                File.WriteAllText(LogFolderPath, "");
+                SysLoggingHelper.Log("folder blocked by a file");
+            });
+        }
+
         static void InTemporaryWorkingDirectory(Action action)
         {
             string workingDirectory = Directory.GetCurrentDirectory();
