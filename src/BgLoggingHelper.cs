@@ -101,11 +101,12 @@ namespace MIRIVO.Cross.Logging
 
         public static void Log(string text, LoggingLevel level = LoggingLevel.Verbose)
         {
+            bool mutexTaken = false;
             try
             {
-                // The mutex is released only at the end of the try; the early return and any
-                // exception leave it held by this thread.
-                fileMutex.WaitOne();
+                // The finally releases the mutex on every way out, the early return and any
+                // exception included.
+                mutexTaken = fileMutex.WaitOne();
                 if (LogFile == null)
                 {
                     return;
@@ -129,11 +130,17 @@ namespace MIRIVO.Cross.Logging
                         += (asyncInfo, asyncStatus) => { fileAvaliableSignal.Set(); };
                     fileAvaliableSignal.WaitOne();
                 }
-                fileMutex.ReleaseMutex();
             }
             catch (System.Exception e)
             {
 
+            }
+            finally
+            {
+                if (mutexTaken)
+                {
+                    fileMutex.ReleaseMutex();
+                }
             }
         }
 
@@ -141,9 +148,10 @@ namespace MIRIVO.Cross.Logging
         const LoggingLevel _analyticsLogToFileThresholdLevel = LoggingLevel.Info;
         public static void AnalyticsLog(string text, LoggingLevel level = LoggingLevel.Info)
         {
+            bool mutexTaken = false;
             try
             {
-                fileMutex.WaitOne();
+                mutexTaken = fileMutex.WaitOne();
                 if (AnalyticsLogFile == null)
                 {
                     return;
@@ -167,11 +175,17 @@ namespace MIRIVO.Cross.Logging
                         += (asyncInfo, asyncStatus) => { fileAvaliableSignal.Set(); };
                     fileAvaliableSignal.WaitOne();
                 }
-                fileMutex.ReleaseMutex();
             }
             catch (System.Exception e)
             {
 
+            }
+            finally
+            {
+                if (mutexTaken)
+                {
+                    fileMutex.ReleaseMutex();
+                }
             }
         }
     }
