@@ -166,9 +166,8 @@ namespace MIRIVO.Cross.Logging
                 }
 
                 string logText = string.Format("{0}, {1}, {2}\r\n", logTime, level, text);
-                // Strictly greater, so only Warning, Error and Critical reach the analytics file,
-                // unlike Log which writes Info too.
-                if (level > _analyticsLogToFileThresholdLevel)
+                // Info and above reach the analytics file, as in Log.
+                if (level >= _analyticsLogToFileThresholdLevel)
                 {
                     fileAvaliableSignal.Reset();
                     FileIO.AppendTextAsync(AnalyticsLogFile, logText).Completed

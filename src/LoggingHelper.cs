@@ -20,8 +20,8 @@ namespace MIRIVO.Cross.Logging
     }
 
     /// <summary>
-    /// In-process logger with no cross-process lock; appends are serialized only by the shared
-    /// event.
+    /// In-process logger with no cross-process lock; appends are serialized by a lock around the
+    /// shared event.
     /// </summary>
     public static class LoggingHelper
     {
@@ -139,12 +139,15 @@ namespace MIRIVO.Cross.Logging
                 // to the file.
                 if (level >= _logToFileThresholdLevel)
                 {
-                    fileAvaliableSignal.Reset();
-                    FileIO.AppendTextAsync(LogFile, logText).Completed
-                        += (asyncInfo, asyncStatus) => { fileAvaliableSignal.Set(); };
-                    // Waiting keeps appends ordered within this process, but a second thread can
-                    // reset the shared event mid-wait.
-                    fileAvaliableSignal.WaitOne();
+                    // The lock keeps a second thread from resetting the shared event mid-wait, so
+                    // appends within this process run one at a time and in order.
+                    lock (fileAvaliableSignal)
+                    {
+                        fileAvaliableSignal.Reset();
+                        FileIO.AppendTextAsync(LogFile, logText).Completed
+                            += (asyncInfo, asyncStatus) => { fileAvaliableSignal.Set(); };
+                        fileAvaliableSignal.WaitOne();
+                    }
                 }
             }
             catch (Exception e)
@@ -172,13 +175,16 @@ namespace MIRIVO.Cross.Logging
                 }
 
                 string logText = string.Format("{0}, {1}, {2}\r\n", logTime, level, text);
-                // Only Warning and above are written to the analytics file.
-                if (level > _analyticsLogToFileThresholdLevel)
+                // Info and above are written to the analytics file.
+                if (level >= _analyticsLogToFileThresholdLevel)
                 {
-                    fileAvaliableSignal.Reset();
-                    FileIO.AppendTextAsync(AnalyticsLogFile, logText).Completed
-                        += (asyncInfo, asyncStatus) => { fileAvaliableSignal.Set(); };
-                    fileAvaliableSignal.WaitOne();
+                    lock (fileAvaliableSignal)
+                    {
+                        fileAvaliableSignal.Reset();
+                        FileIO.AppendTextAsync(AnalyticsLogFile, logText).Completed
+                            += (asyncInfo, asyncStatus) => { fileAvaliableSignal.Set(); };
+                        fileAvaliableSignal.WaitOne();
+                    }
                 }
             }
             catch (Exception e)

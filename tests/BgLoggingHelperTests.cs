@@ -13,7 +13,7 @@ namespace MIRIVO.Cross.Logging.Tests
         }
 
         [Fact]
-        public void AnalyticsLogAppendsWarningAndAboveToItsDailyFile()
+        public void AnalyticsLogAppendsInfoAndAboveToItsDailyFile()
         {
             LogChecks.AnalyticsLog(BgLoggingHelper.AnalyticsLog, "AnalyticsBgLog.txt");
         }

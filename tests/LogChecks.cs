@@ -32,16 +32,14 @@ namespace MIRIVO.Cross.Logging.Tests
         }
 
         /// <summary>
-        /// Info and above go to the channel; Warning and above are appended as "HH:mm:ss, Level, text".
+        /// Info and above go to the channel and are appended as "HH:mm:ss, Level, text".
         /// </summary>
         public static void AnalyticsLog(Action<string, LoggingLevel> log, string logFileName)
         {
-            string warning = "warning " + Guid.NewGuid();
             string info = "info " + Guid.NewGuid();
             string verbose = "verbose " + Guid.NewGuid();
             string channel = Channel(() =>
             {
-                log(warning, LoggingLevel.Warning);
                 log(info, LoggingLevel.Info);
                 log(verbose, LoggingLevel.Verbose);
             });
@@ -49,8 +47,8 @@ namespace MIRIVO.Cross.Logging.Tests
             Assert.Contains("MIRIVO: Information, " + info, channel);
             Assert.DoesNotContain(verbose, channel);
             string file = DailyFile(logFileName);
-            Assert.Matches(Line(@"\d\d:\d\d:\d\d", LoggingLevel.Warning, warning), file);
-            Assert.DoesNotContain(info, file);
+            Assert.Matches(Line(@"\d\d:\d\d:\d\d", LoggingLevel.Info, info), file);
+            Assert.DoesNotContain(verbose, file);
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace MIRIVO.Cross.Logging.Tests
         }
 
         [Fact]
-        public void AnalyticsLogAppendsWarningAndAboveToItsDailyFile()
+        public void AnalyticsLogAppendsInfoAndAboveToItsDailyFile()
         {
             LogChecks.AnalyticsLog(LoggingHelper.AnalyticsLog, "AnalyticsLog.txt");
         }
