@@ -117,7 +117,7 @@ namespace MIRIVO.Cross.Logging
                 {
                     // Every level passes the Verbose threshold, so all messages go to the event
                     // channel.
-                    loggingChannel.LogMessage(text, (Windows.Foundation.Diagnostics.LoggingLevel)LoggingLevelDictionary[level]);
+                    loggingChannel.LogMessage(text, LoggingLevelDictionary[level]);
                 }
 
                 string logText = string.Format("{0}, {1}, {2}\r\n", logTime, level, text);
@@ -162,7 +162,7 @@ namespace MIRIVO.Cross.Logging
                 // sent.
                 if (level > LoggingLevel.Verbose)  // avoid repeatly log to ETW with level of verbose
                 {
-                    loggingChannel.LogMessage(text, (Windows.Foundation.Diagnostics.LoggingLevel)LoggingLevelDictionary[level]);
+                    loggingChannel.LogMessage(text, LoggingLevelDictionary[level]);
                 }
 
                 string logText = string.Format("{0}, {1}, {2}\r\n", logTime, level, text);

@@ -131,7 +131,7 @@ namespace MIRIVO.Cross.Logging
                 string logTime = DateTime.Now.ToString("d,HH:mm:ss:fff");
                 if (level >= _logToDisplayThresholdLevel)
                 {
-                    loggingChannel.LogMessage(text, (Windows.Foundation.Diagnostics.LoggingLevel)LoggingLevelDictionary[level]);
+                    loggingChannel.LogMessage(text, LoggingLevelDictionary[level]);
                 }
 
                 string logText = string.Format("{0}, {1}, {2}\r\n", logTime, level, text);
@@ -171,7 +171,7 @@ namespace MIRIVO.Cross.Logging
                 // Verbose analytics messages are kept off the event channel.
                 if (level > LoggingLevel.Verbose)  // avoid repeatly log to ETW with level of verbose
                 {
-                    loggingChannel.LogMessage(text, (Windows.Foundation.Diagnostics.LoggingLevel)LoggingLevelDictionary[level]);
+                    loggingChannel.LogMessage(text, LoggingLevelDictionary[level]);
                 }
 
                 string logText = string.Format("{0}, {1}, {2}\r\n", logTime, level, text);
